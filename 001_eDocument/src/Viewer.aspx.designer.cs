@@ -1,0 +1,16 @@
+public partial class Viewer
+{
+    protected global::eDocument.Viewer.Model.ViewerModel ViewerModel;
+    protected global::eDocument.Viewer.Controls.DocumentTitle DocumentTitle1;
+    protected global::System.Web.UI.WebControls.Literal Literal1;
+    protected global::eDocument.Viewer.Controls.Navigation Navigation1;
+    protected global::eDocument.Viewer.Controls.PageTitle PageTitle1;
+    protected global::eDocument.Viewer.Controls.Section Section1;
+    protected global::eDocument.Viewer.Controls.NavigatorButton btnMovePrevious;
+    protected global::eDocument.Viewer.Controls.NavigatorButton btnAbort;
+    protected global::eDocument.Viewer.Controls.NavigatorButton btnSaveAndExit;
+    protected global::eDocument.Viewer.Controls.ForwardSummarySubmitNavigatorButton btnMoveNext;
+    protected global::System.Web.UI.WebControls.Literal Literal2;
+    protected global::eDocument.Viewer.Controls.GuidanceBox GuidanceBox1;
+    protected global::eDocument.Viewer.Controls.CultureList CultureList1;
+}
