@@ -13,5 +13,9 @@ namespace galneLin.SecurityServer.Providers.BankID.Common
         public const string USER_ABORTED = "9001";
         public const string BACKEND_COM_TIMEOUT = "5001";
         public const int CLIENT_IP_MISMATCH = 999;
+        /// <summary>
+        /// First level code of every failed call to BankID's server library.
+        /// </summary>
+        public const string ERRORCODE1_D100 = "[ERR1=D100]";
     }
 }
