@@ -79,7 +79,7 @@ namespace Security.Tests
             using (var browser = new Browser(site))
             {
                 var html = OpenClient(browser, "provider=BankID&op=sign&text=Jeg+godtar&desc=avtale");
-                Assert.Contains("Signing", html);
+                Assert.Contains("Signing BankID: avtale", html);
                 Assert.Contains("data-action=\"sign\"", html);
                 Assert.Contains("data=" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("Jeg godtar")), Client(browser, "initSign", "clientIp=127.0.0.1").Content.ReadAsStringAsync().Result);
                 html = browser.Get(NextUrl(Client(browser, "verifySign", Person)));

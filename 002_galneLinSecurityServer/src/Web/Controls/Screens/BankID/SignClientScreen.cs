@@ -144,6 +144,7 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
                     // Signing is raised before the applet loads, so handlers can still change
                     // UnsignedData before it is read below.
                     SigningEventArgs e = new SigningEventArgs(this.SignControl.UnsignedData);
+                    e.PkiProvider = PkiProvider.BankID;
 
                     this.OnSigning(e);
                     
