@@ -27,14 +27,14 @@ namespace Security.Tests
             return int.Parse(Regex.Match(html, "id=\"_lblTemplateCount\">(\\d+)<").Groups[1].Value);
         }
 
-        private static void LogIn(Browser b, string user)
+        internal static void LogIn(Browser b, string user)
         {
             b.Get("LogIn.aspx");
             b.PostBack("Logg inn", ("Login1$UserName", user), ("Login1$Password", "x"));
         }
 
         /// <summary>Follows a javascript:__doPostBack link whose target holds the id.</summary>
-        private static string Click(Browser b, string id)
+        internal static string Click(Browser b, string id)
         {
             var target = Regex.Match(b.Html, "__doPostBack\\(&#39;([^&]*" + Regex.Escape(id) + "[^&]*)&#39;").Groups[1].Value;
             Assert.NotEqual("", target);
