@@ -12,7 +12,8 @@ namespace Security.Tests
     /// BankID on the example page: the tester plays the detector applet (javaversion, os) and the
     /// client, posting its messages in the stand-in encoding to the BankID server handler.
     /// </summary>
-    public class BankIDTests : IClassFixture<ExampleSite>
+    [Collection("ExampleSite")]
+    public class BankIDTests
     {
         private const string Person = "clientIp=127.0.0.1\ncommonname=Ola Per Nordmann\ndateofbirth=19800101\nsocialno=01018012345\nbankname=DNB\n"
             + "issuername=CN=BankID DNB\nsubjectname=CN=Ola Per Nordmann\nvalidfromdate=2024-01-01\nvalidtodate=2030-01-01\nversionnumber=3\n"

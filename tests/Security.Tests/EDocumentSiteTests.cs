@@ -4,6 +4,11 @@ using Xunit;
 
 namespace Security.Tests
 {
+    /// <summary>One site for every test class of the collection: two servers of one folder would
+    /// share Mono's compiled pages.</summary>
+    [CollectionDefinition("EDocumentSite")]
+    public sealed class EDocumentSiteCollection : ICollectionFixture<EDocumentSite> { }
+
     public sealed class EDocumentSite : Site
     {
         public EDocumentSite() : base("001_eDocument/src") { }
@@ -12,7 +17,8 @@ namespace Security.Tests
     /// <summary>
     /// The eDocument reference site's pages that list and manage templates and instances.
     /// </summary>
-    public class EDocumentSiteTests : IClassFixture<EDocumentSite>
+    [Collection("EDocumentSite")]
+    public class EDocumentSiteTests
     {
         private const string Privatperson = "aeff4c5a-3adf-4855-a3c0-38c4d6d49140";
         private readonly EDocumentSite site;

@@ -2,6 +2,11 @@ using Xunit;
 
 namespace Security.Tests
 {
+    /// <summary>One site for every test class of the collection: two servers of one folder would
+    /// share Mono's compiled pages.</summary>
+    [CollectionDefinition("ExampleSite")]
+    public sealed class ExampleSiteCollection : ICollectionFixture<ExampleSite> { }
+
     public sealed class ExampleSite : Site
     {
         public ExampleSite() : base("002_galneLinSecurityServer/example") { }
@@ -10,7 +15,8 @@ namespace Security.Tests
     /// <summary>
     /// The library's example page with the Dummy and Buypass screens, as a visitor uses them.
     /// </summary>
-    public class ExampleSiteTests : IClassFixture<ExampleSite>
+    [Collection("ExampleSite")]
+    public class ExampleSiteTests
     {
         private readonly ExampleSite site;
 

@@ -8,7 +8,8 @@ namespace Security.Tests
     /// <summary>
     /// The eDocument site's form viewer: fill in, save, resume and submit a form.
     /// </summary>
-    public class ViewerTests : IClassFixture<EDocumentSite>
+    [Collection("EDocumentSite")]
+    public class ViewerTests
     {
         private const string Reference = "\\d{8}-\\d{5}";
         private readonly EDocumentSite site;
