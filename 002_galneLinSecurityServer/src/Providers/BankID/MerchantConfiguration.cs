@@ -39,7 +39,7 @@ namespace galneLin.SecurityServer.Providers.BankID
         {
             get
             {
-                string location = BankID == null ? null : BankID.KeyLocation;
+                string location = BankID.KeyLocation;
                 if (location != null && location.StartsWith("~/") && HostingEnvironment.IsHosted)
                     location = HostingEnvironment.MapPath(location);
                 return location;
@@ -49,52 +49,52 @@ namespace galneLin.SecurityServer.Providers.BankID
         /// <summary>
         /// The key store's password.
         /// </summary>
-        public string Password { get { return BankID == null ? null : BankID.Password; } }
+        public string Password { get { return BankID.Password; } }
 
         /// <summary>
         /// The merchant's web address as registered with BankID.
         /// </summary>
-        public string WebAddress { get { return BankID == null ? null : BankID.WebAddress; } }
+        public string WebAddress { get { return BankID.WebAddress; } }
 
         /// <summary>
         /// Tag cache location.
         /// </summary>
-        public string TagCache { get { return BankID == null ? null : BankID.TagCache; } }
+        public string TagCache { get { return BankID.TagCache; } }
 
         /// <summary>
         /// Trust store location.
         /// </summary>
-        public string TrustStore { get { return BankID == null ? null : BankID.TrustStore; } }
+        public string TrustStore { get { return BankID.TrustStore; } }
 
         /// <summary>
         /// Granted certificate policies.
         /// </summary>
-        public string GrantedPolicies { get { return BankID == null ? null : BankID.GrantedPolicies; } }
+        public string GrantedPolicies { get { return BankID.GrantedPolicies; } }
 
         /// <summary>
         /// Proxy server host.
         /// </summary>
-        public string ProxyServer { get { return BankID == null ? null : BankID.ProxyServer; } }
+        public string ProxyServer { get { return BankID.ProxyServer; } }
 
         /// <summary>
         /// Proxy server port.
         /// </summary>
-        public string ProxyPort { get { return BankID == null ? null : BankID.ProxyPort; } }
+        public string ProxyPort { get { return BankID.ProxyPort; } }
 
         /// <summary>
         /// The frame the client opens the next url in.
         /// </summary>
-        public string Target { get { return BankID == null ? null : BankID.Target; } }
+        public string Target { get { return BankID.Target; } }
 
         /// <summary>
         /// The client's timeout.
         /// </summary>
-        public string ServerTimeout { get { return BankID == null ? null : BankID.ServerTimeout; } }
+        public string ServerTimeout { get { return BankID.ServerTimeout; } }
 
         /// <summary>
         /// Optional session keep value.
         /// </summary>
-        public string SessionKeep { get { return BankID == null ? null : BankID.SessionKeep; } }
+        public string SessionKeep { get { return BankID.SessionKeep; } }
 
         /// <summary>
         /// Throws ConfigurationErrorsException when the section, its BankID element or a setting
