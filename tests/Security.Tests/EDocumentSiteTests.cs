@@ -109,6 +109,20 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void ApplicationLogShowsTheStartAndAnUnhandledExceptionInTheStartCommandsOutput()
+        {
+            using (var b = new Browser(site))
+            {
+                var response = b.Raw(new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, site.BaseUrl + "Temnplates.aspx?CategoryID=nonsense"));
+                Assert.Equal(500, (int)response.StatusCode);
+                var deadline = DateTime.Now.AddSeconds(10);
+                while (!site.Output.Contains("Global - Unhandled exception: ") && DateTime.Now < deadline) System.Threading.Thread.Sleep(100);
+                Assert.Contains("Global - Application started", site.Output);
+                Assert.Matches("Global - Unhandled exception: .*FormatException", site.Output);
+            }
+        }
+
+        [Fact]
         public void LogInReturnsToTheInstancesPageWithTheUsersTwoEmptyLists()
         {
             using (var b = new Browser(site))

@@ -19,7 +19,14 @@ namespace Security.Tests
     {
         public static readonly string Root = FindRoot();
         private readonly Process process;
+        private readonly System.Text.StringBuilder output = new System.Text.StringBuilder();
         public string BaseUrl { get; }
+
+        /// <summary>What the start command has printed so far.</summary>
+        public string Output
+        {
+            get { lock (output) return output.ToString(); }
+        }
 
         protected Site(string folder)
         {
@@ -36,8 +43,8 @@ namespace Security.Tests
                 RedirectStandardError = true,
             };
             process = Process.Start(info);
-            process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
+            process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             // The first request compiles the site, which takes a while under Mono.
