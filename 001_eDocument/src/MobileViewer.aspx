@@ -1,11 +1,7 @@
-<%@ Page Language="C#" Inherits="MobileViewer" %>
+<%@ Page Language="C#" Inherits="MobileViewer" MasterPageFile="~/eDocument/ReferenceImplementation/Master.master" %>
 <%@ Register TagPrefix="vm" Namespace="eDocument.Viewer.Model" Assembly="eDocument" %>
 <%@ Register TagPrefix="vc" Namespace="eDocument.Viewer.Controls" Assembly="eDocument" %>
-<!DOCTYPE html>
-<html>
-<head><meta name="viewport" content="width=device-width" /><title>Skjema</title></head>
-<body>
-<form runat="server">
+<asp:Content ContentPlaceHolderID="main" runat="server">
   <vm:ViewerModel ID="ViewerModel" runat="server" OnInitialized="ViewerModel_Initialized" OnSubmitting="ViewerModel_Submitting" OnSubmitted="ViewerModel_Submitted"
     OnSaved="ViewerModel_Saved" OnDelayedSave="ViewerModel_DelayedSave" OnAborted="ViewerModel_Aborted" OnError="ViewerModel_Error"
     OnEffectiveUICultureChanged="ViewerModel_EffectiveUICultureChanged" OnHigherSecurityLevelRequired="ViewerModel_HigherSecurityLevelRequired"
@@ -19,6 +15,4 @@
     <vc:ForwardSummarySubmitNavigatorButton ID="btnMoveNext" runat="server" />
     <vc:NavigatorButton ID="btnSaveAndExit" runat="server" Action="SaveAndExit" Text="Lagre og avslutt" />
   </p>
-</form>
-</body>
-</html>
+</asp:Content>

@@ -1,11 +1,7 @@
-<%@ Page Language="C#" Inherits="Viewer" %>
+<%@ Page Language="C#" Inherits="Viewer" MasterPageFile="~/eDocument/ReferenceImplementation/Master.master" %>
 <%@ Register TagPrefix="vm" Namespace="eDocument.Viewer.Model" Assembly="eDocument" %>
 <%@ Register TagPrefix="vc" Namespace="eDocument.Viewer.Controls" Assembly="eDocument" %>
-<!DOCTYPE html>
-<html>
-<head><title>Skjema</title></head>
-<body>
-<form runat="server">
+<asp:Content ContentPlaceHolderID="main" runat="server">
   <vm:ViewerModel ID="ViewerModel" runat="server" OnInitialized="ViewerModel_Initialized" OnSubmitting="ViewerModel_Submitting" OnSubmitted="ViewerModel_Submitted"
     OnSaved="ViewerModel_Saved" OnDelayedSave="ViewerModel_DelayedSave" OnAborted="ViewerModel_Aborted" OnError="ViewerModel_Error"
     OnEffectiveUICultureChanged="ViewerModel_EffectiveUICultureChanged" OnHigherSecurityLevelRequired="ViewerModel_HigherSecurityLevelRequired"
@@ -24,6 +20,4 @@
   </p>
   <h3><asp:Literal ID="Literal2" runat="server" Text="<%$ Resources:Resource, text_guidance %>" /></h3>
   <vc:GuidanceBox ID="GuidanceBox1" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

@@ -21,13 +21,13 @@ namespace Security.Tests
 
         private static string PageTitle(string html)
         {
-            return Regex.Match(html, "id=\"PageTitle1\">\\s*([^<]*?)\\s*<").Groups[1].Value;
+            return Regex.Match(html, "id=\"[^\"]*PageTitle1\">\\s*([^<]*?)\\s*<").Groups[1].Value;
         }
 
-        /// <summary>Fills in Kontaktskjema's two pages, up to its summary.</summary>
+        /// <summary>Fills in Kontaktskjema's two pages, up to its summary, in the master page's form.</summary>
         private static string Fill(Browser b, string page)
         {
-            b.Get(page + "?Template=Kontaktskjema");
+            Assert.Matches("<form [^>]*id=\"(ctl00_)?form1\"[^<]*<div class=\"aspNetHidden\">", b.Get(page + "?Template=Kontaktskjema"));
             b.PostBack("Neste", ("Navn", "Ola Nordmann"), ("Telefon", "12345678"));
             return b.PostBack("Oppsummering", ("Melding", "Ring meg"));
         }
