@@ -10,7 +10,7 @@ public partial class LogIn : System.Web.UI.Page
     }
     protected void Login1_Authenticate(object sender, AuthenticateEventArgs e)
     {
-        e.Authenticated = true;
+        e.Authenticated = System.Web.Security.FormsAuthentication.Authenticate(Login1.UserName, Login1.Password);
     }
     protected void Login1_LoggedIn(object sender, EventArgs e)
     {

@@ -46,7 +46,7 @@ public partial class MobileViewer : System.Web.UI.Page
     /// </summary>
     protected void ViewerModel_ResumeAuthenticationRequired(object sender, ViewerEventArgs e)
     {
-        Response.Redirect("LogIn.aspx?ReturnUrl=" + Request.Url.AbsoluteUri, false);
+        Response.Redirect("LogIn.aspx?ReturnUrl=" + HttpUtility.UrlEncode(Request.Url.AbsoluteUri), false);
     }
 
 
@@ -77,7 +77,7 @@ public partial class MobileViewer : System.Web.UI.Page
 
 
             // Feedback må gjøres med en spesiell confirmSubmit.aspx-kvittering siden CoreInstansen ikke er lagret:
-            Response.Redirect($"ConfirmSubmit.aspx?Template={e.TemplateName}&ReferenceNumber={e.ReferenceNumber}&instanceId={e.eDocumentInstanceID}", false);
+            Response.Redirect($"ConfirmSubmit.aspx?Template={HttpUtility.UrlEncode(e.TemplateName)}&ReferenceNumber={HttpUtility.UrlEncode(e.ReferenceNumber)}&instanceId={e.eDocumentInstanceID}", false);
         }
     }
     protected void ViewerModel_Aborted(object sender, ViewerEventArgs e)

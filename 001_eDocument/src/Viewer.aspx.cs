@@ -45,7 +45,7 @@ public partial class Viewer : System.Web.UI.Page
     /// </summary>
     protected void ViewerModel_ResumeAuthenticationRequired(object sender, ViewerEventArgs e)
     {
-        Response.Redirect("LogIn.aspx?ReturnUrl=" + Request.Url.AbsoluteUri, false);
+        Response.Redirect("LogIn.aspx?ReturnUrl=" + HttpUtility.UrlEncode(Request.Url.AbsoluteUri), false);
     }
 
     protected void ViewerModel_DelayedSave(object sender, DelayedSaveEventArgs e)
@@ -75,7 +75,7 @@ public partial class Viewer : System.Web.UI.Page
 
             // Feedback må gjøres med en spesiell confirmSubmit.aspx-kvittering siden CoreInstansen ikke er lagret:
             Session["customReceipt"] = e.ReceiptText;
-            Response.Redirect($"ConfirmSubmit.aspx?Template={e.TemplateName}&ReferenceNumber={e.ReferenceNumber}&instanceId={e.eDocumentInstanceID}", false);
+            Response.Redirect($"ConfirmSubmit.aspx?Template={HttpUtility.UrlEncode(e.TemplateName)}&ReferenceNumber={HttpUtility.UrlEncode(e.ReferenceNumber)}&instanceId={e.eDocumentInstanceID}", false);
         }
     }
     protected void ViewerModel_Aborted(object sender, ViewerEventArgs e)
@@ -107,6 +107,6 @@ public partial class Viewer : System.Web.UI.Page
 
     protected void ViewerModel_OnAuthorizationRequired(object sender, AuthorizeEventArgs e)
     {
-        e.IsAuthorized = true;
+        e.IsAuthorized = User.Identity.IsAuthenticated;
     }
 }

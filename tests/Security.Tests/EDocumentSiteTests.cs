@@ -36,7 +36,7 @@ namespace Security.Tests
         internal static void LogIn(Browser b, string user)
         {
             b.Get("LogIn.aspx");
-            b.PostBack("Logg inn", ("Login1$UserName", user), ("Login1$Password", "x"));
+            b.PostBack("Logg inn", ("Login1$UserName", user), ("Login1$Password", "passord"));
         }
 
         /// <summary>Follows a javascript:__doPostBack link whose target holds the id.</summary>
@@ -130,6 +130,9 @@ namespace Security.Tests
                 b.Get("Instances.aspx");
                 Assert.EndsWith("/LogIn.aspx", b.Url.AbsolutePath);
                 var html = b.PostBack("Logg inn", ("Login1$UserName", "kari"), ("Login1$Password", "x"));
+                Assert.EndsWith("/LogIn.aspx", b.Url.AbsolutePath);
+                Assert.Contains("Login1$UserName", html);
+                html = b.PostBack("Logg inn", ("Login1$UserName", "kari"), ("Login1$Password", "passord"));
                 Assert.EndsWith("/Instances.aspx", b.Url.AbsolutePath);
                 Assert.Contains("Lagrede skjema", html);
                 Assert.Contains("Innsendte skjema", html);

@@ -87,7 +87,7 @@ namespace Security.Tests
         {
             using (var b = new Browser(site))
             {
-                var html = Save(b, "viewer-kari", "Kari");
+                var html = Save(b, "ingrid", "Kari");
                 Assert.EndsWith("/Instances.aspx", b.Url.AbsolutePath);
                 var id = Regex.Match(html, "Viewer\\.aspx\\?eDocumentInstanceID=([0-9a-f-]{36})").Groups[1].Value;
                 Assert.NotEqual("", id);
@@ -106,6 +106,8 @@ namespace Security.Tests
                 var xml = b.Get("eDocument/ReferenceImplementation/ResponseItems/Xml.ashx?eDocumentInstanceID=" + id);
                 Assert.Contains("<value name=\"Navn\">Kari</value>", xml);
                 Assert.Contains("<value name=\"Melding\">Hei</value>", xml);
+                using (var stranger = new Browser(site))
+                    Assert.Equal("Failed to get XML: Instance " + id + " not found.", stranger.Get("eDocument/ReferenceImplementation/ResponseItems/Xml.ashx?eDocumentInstanceID=" + id));
             }
         }
 
@@ -118,7 +120,7 @@ namespace Security.Tests
                 b.PostBack("Lagre og avslutt", ("Navn", "Per"));
                 Assert.EndsWith("/LogIn.aspx", b.Url.AbsolutePath);
                 Assert.Contains("DelayedSave=true", b.Url.Query);
-                var html = b.PostBack("Logg inn", ("Login1$UserName", "viewer-per"), ("Login1$Password", "x"));
+                var html = b.PostBack("Logg inn", ("Login1$UserName", "knut"), ("Login1$Password", "passord"));
                 Assert.EndsWith("/Instances.aspx", b.Url.AbsolutePath);
                 var id = Regex.Match(html, "eDocumentInstanceID=([0-9a-f-]{36})").Groups[1].Value;
                 Assert.Contains("value=\"Per\"", b.Get("Viewer.aspx?eDocumentInstanceID=" + id));
@@ -197,7 +199,7 @@ namespace Security.Tests
         {
             using (var b = new Browser(site))
             {
-                Assert.Contains("eDocumentInstanceID=", Save(b, "viewer-lise", "Lise"));
+                Assert.Contains("eDocumentInstanceID=", Save(b, "siri", "Lise"));
                 var html = EDocumentSiteTests.Click(b, "gwSaved");
                 Assert.DoesNotContain("eDocumentInstanceID=", html);
             }
@@ -208,7 +210,7 @@ namespace Security.Tests
         {
             using (var b = new Browser(site))
             {
-                Save(b, "viewer-nils", "Nils");
+                Save(b, "nils", "Nils");
                 b.Get("Default.aspx");
                 var json = EDocumentSiteTests.Click(b, "lnkProfileData");
                 Assert.Contains("\"TemplateName\":\"Kontaktskjema\"", json);

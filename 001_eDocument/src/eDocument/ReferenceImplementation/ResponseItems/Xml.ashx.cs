@@ -10,6 +10,13 @@ namespace eDocument.ReferenceImplementation.ResponseItems
         public void ProcessRequest(HttpContext context)
         {
             var instanceId = new Guid(context.Request.QueryString["eDocumentInstanceID"]);
+            // Only the user's own instance:
+            var owned = CoreServicgalneLin.Create().GetInstance(instanceId, context.User.Identity.Name);
+            if (!owned.IsSuccess)
+            {
+                context.Response.Write(string.Format("Failed to get XML: {0}", owned.Message));
+                return;
+            }
             var resp = CoreServicgalneLin.Create().GetInstanceXml(instanceId, Guid.Empty);
 
             if (resp.IsSuccess)
