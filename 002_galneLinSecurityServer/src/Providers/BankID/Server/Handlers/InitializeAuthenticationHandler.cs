@@ -16,16 +16,20 @@ namespace galneLin.SecurityServer.Providers.BankID.Server.Handlers
             log.Debug("Handle() start");
             SessionData.GetInstance(request.Sid, true);
             Facade facade = Facade.GetInstance(request.ConfigurationSectionName);
-            try
+            // One request at a time on the Facade: its native session holds the info items.
+            lock (facade)
             {
-                AskForNumbers(facade);
-                string response = facade.InitTransaction(request);
-                log.Debug("Handle() end");
-                return response;
-            }
-            finally
-            {
-                facade.RemoveInfoItems();
+                try
+                {
+                    AskForNumbers(facade);
+                    string response = facade.InitTransaction(request);
+                    log.Debug("Handle() end");
+                    return response;
+                }
+                finally
+                {
+                    facade.RemoveInfoItems();
+                }
             }
         }
 

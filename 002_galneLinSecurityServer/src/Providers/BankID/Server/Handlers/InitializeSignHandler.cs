@@ -17,20 +17,24 @@ namespace galneLin.SecurityServer.Providers.BankID.Server.Handlers
             log.Debug("Handle() start");
             IUnsignedData data = GetUnsignedData(SessionData.GetInstance(request.Sid, true), request.Sid);
             Facade facade = Facade.GetInstance(request.ConfigurationSectionName);
-            try
+            // One request at a time on the Facade: its native session holds the info items.
+            lock (facade)
             {
-                facade.SetInfoItem(Constants.QSPARAMNAME_DATA, Convert.ToBase64String(data.Contract))
-                    .SetInfoItem(Constants.QSPARAMNAME_MIMETYPE, data.MimeType)
-                    .SetInfoItem(Constants.BIDINFOITEMKEY_ADDITIONAL_SOCIALNO, "Y");
-                if (!string.IsNullOrEmpty(data.DataDescription)) facade.SetInfoItem(Constants.QSPARAMNAME_DATADESCRIPTION, data.DataDescription);
-                if (!string.IsNullOrEmpty(data.Xsl)) facade.SetInfoItem("xsl", data.Xsl);
-                string response = facade.InitTransaction(request);
-                log.Debug("Handle() end");
-                return response;
-            }
-            finally
-            {
-                facade.RemoveInfoItems();
+                try
+                {
+                    facade.SetInfoItem(Constants.QSPARAMNAME_DATA, Convert.ToBase64String(data.Contract))
+                        .SetInfoItem(Constants.QSPARAMNAME_MIMETYPE, data.MimeType)
+                        .SetInfoItem(Constants.BIDINFOITEMKEY_ADDITIONAL_SOCIALNO, "Y");
+                    if (!string.IsNullOrEmpty(data.DataDescription)) facade.SetInfoItem(Constants.QSPARAMNAME_DATADESCRIPTION, data.DataDescription);
+                    if (!string.IsNullOrEmpty(data.Xsl)) facade.SetInfoItem("xsl", data.Xsl);
+                    string response = facade.InitTransaction(request);
+                    log.Debug("Handle() end");
+                    return response;
+                }
+                finally
+                {
+                    facade.RemoveInfoItems();
+                }
             }
         }
 

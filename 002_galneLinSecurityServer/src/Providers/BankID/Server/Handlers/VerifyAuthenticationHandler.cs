@@ -17,28 +17,32 @@ namespace galneLin.SecurityServer.Providers.BankID.Server.Handlers
             log.Debug("Handle() start");
             SessionData session = SessionData.GetInstance(request.Sid, true);
             Facade facade = Facade.GetInstance(request.ConfigurationSectionName);
-            try
+            // One request at a time on the Facade: its native session holds the info items.
+            lock (facade)
             {
-                InitializeAuthenticationHandler.AskForNumbers(facade);
-                facade.VerifyTransactionRequest(request);
+                try
+                {
+                    InitializeAuthenticationHandler.AskForNumbers(facade);
+                    facade.VerifyTransactionRequest(request);
 
-                AuthenticateClientResult result = new AuthenticateClientResult();
-                facade.PopulateCertificateInfo(result, facade.GetInfoItem(Constants.QSPARAMNAME_PKCS7));
-                result.SocialSecurityNumber = facade.GetInfoItem(Constants.BIDINFOITEMKEY_SOCIALNO);
-                result.AccountNumber = facade.GetInfoItem(Constants.BIDINFOITEMKEY_ACCOUNTNO);
-                result.OrganisationNumber = facade.GetInfoItem(Constants.BIDINFOITEMKEY_ORGANISATIONNO);
-                result.Result = "0";
+                    AuthenticateClientResult result = new AuthenticateClientResult();
+                    facade.PopulateCertificateInfo(result, facade.GetInfoItem(Constants.QSPARAMNAME_PKCS7));
+                    result.SocialSecurityNumber = facade.GetInfoItem(Constants.BIDINFOITEMKEY_SOCIALNO);
+                    result.AccountNumber = facade.GetInfoItem(Constants.BIDINFOITEMKEY_ACCOUNTNO);
+                    result.OrganisationNumber = facade.GetInfoItem(Constants.BIDINFOITEMKEY_ORGANISATIONNO);
+                    result.Result = "0";
 
-                facade.SetInfoItem(Constants.BIDINFOITEMKEY_NEXTURL, session.NextUrl);
-                string response = facade.VerifyTransactionResponse();
-                session.AuthenticateClientResult = result;
-                session.IsCompleted = true;
-                log.Debug("Handle() end");
-                return response;
-            }
-            finally
-            {
-                facade.RemoveInfoItems();
+                    facade.SetInfoItem(Constants.BIDINFOITEMKEY_NEXTURL, session.NextUrl);
+                    string response = facade.VerifyTransactionResponse();
+                    session.AuthenticateClientResult = result;
+                    session.IsCompleted = true;
+                    log.Debug("Handle() end");
+                    return response;
+                }
+                finally
+                {
+                    facade.RemoveInfoItems();
+                }
             }
         }
     }
