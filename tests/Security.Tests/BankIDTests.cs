@@ -32,10 +32,15 @@ namespace Security.Tests
             return browser.Get("Default.aspx?" + query + "&javaversion=1.8&os=Linux");
         }
 
-        /// <summary>The handler's path from the tag's data-url (whose host has no port).</summary>
+        /// <summary>The handler's url from the tag's data-url.</summary>
+        private static string DataUrl(string html)
+        {
+            return Regex.Match(html, "data-url=\"([^\"]*)\"").Groups[1].Value;
+        }
+
         private static string HandlerPath(Browser browser)
         {
-            return new Uri(Regex.Match(browser.Html, "data-url=\"([^\"]*)\"").Groups[1].Value).AbsolutePath;
+            return new Uri(DataUrl(browser.Html)).AbsolutePath;
         }
 
         /// <summary>Posts one client message to the handler path on the site's own port.</summary>
@@ -68,7 +73,7 @@ namespace Security.Tests
                 var html = browser.Get(NextUrl(Client(browser, "verifyAuth", Person)));
                 Assert.Contains("Authenticated BankID", html);
                 Assert.Contains("PkiOperationResult.IsSuccess = [True]", html);
-                Assert.Contains("AuthenticatedUser.Firstname = [Ola Per] AuthenticatedUser.Lastname = [ Nordmann] AuthenticatedUser.SocialSecurityNumber = [01018012345]", html);
+                Assert.Contains("AuthenticatedUser.Firstname = [Ola Per] AuthenticatedUser.Lastname = [Nordmann] AuthenticatedUser.SocialSecurityNumber = [01018012345]", html);
                 Assert.Contains("BankID.BankName = [DNB]", html);
                 Assert.Contains("BankID.DateOfBirth = [19800101]", html);
             }
@@ -89,6 +94,25 @@ namespace Security.Tests
                 Assert.Contains("AuthenticatedUser.Firstname = [Ola Per Nordmann]", html);
                 Assert.Contains("&lt;Data&gt;Jeg godtar&lt;/Data&gt;&lt;DataType&gt;text/plain&lt;/DataType&gt;&lt;DataDescription&gt;avtale&lt;/DataDescription&gt;", html);
                 Assert.Contains("commonname=galneLin Example Merchant", html);
+            }
+        }
+
+        [Fact]
+        public void HandlerUrlHasEachRequestsHostAndPort()
+        {
+            using (var browser = new Browser(site))
+            using (var other = new Browser(site))
+            {
+                Assert.Equal(site.BaseUrl + "BankIDServer.ashx", DataUrl(OpenClient(browser, "provider=BankID")));
+                var host = "localhost:" + new Uri(site.BaseUrl).Port;
+                string html = null;
+                foreach (var query in new[] { "", "&javaversion=1.8&os=Linux" })
+                {
+                    var request = new HttpRequestMessage(HttpMethod.Get, site.BaseUrl + "Default.aspx?provider=BankID" + query);
+                    request.Headers.Host = host;
+                    html = other.Raw(request).Content.ReadAsStringAsync().Result;
+                }
+                Assert.Equal("http://" + host + "/BankIDServer.ashx", DataUrl(html));
             }
         }
 
@@ -148,6 +172,9 @@ namespace Security.Tests
             {
                 var html = OpenClient(browser, "provider=BankID&op=sign&text=x&mime=text/BIDXML");
                 Assert.Contains("Error: You must specify XslFilePath when mimeType is text/BIDXML.", html);
+                // The failed signing's session data is gone with it.
+                var response = Client(browser, "/BankIDServer.ashx", "initSign", "clientIp=127.0.0.1");
+                Assert.Contains("No BankID session data found for sid", response.Content.ReadAsStringAsync().Result);
             }
         }
     }

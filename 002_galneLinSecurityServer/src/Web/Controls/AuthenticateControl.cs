@@ -134,7 +134,7 @@ namespace galneLin.SecurityServer.Web.Controls
 				{
 					// The exception is logged and rethrown unwrapped, unlike the Error event which
 					// wraps it.
-					_log.ErrorFormat("An error occurred in your handler for event AuthenticateControl.Authenticated: " + ex.Message, ex);
+					_log.Error("An error occurred in your handler for event AuthenticateControl.Authenticated: " + ex.Message, ex);
 					throw;
 				}
 			}

@@ -275,7 +275,7 @@ namespace galneLin.SecurityServer.Web.Controls
 			// the url may go through ISAPI filters, e.g.the NT Domino IIOP Session Authentication filter
 			// by calling Response.ApplyAppPathModifier(..) it allows for these sort of filters to modify
 			// this url in order to enable some session authentication tricks
-			string url = HttpContext.Current.Request.Url.AbsoluteUri.Replace(HttpContext.Current.Request.Url.AbsolutePath, HttpContext.Current.Response.ApplyAppPathModifier(HttpContext.Current.Request.Url.AbsolutePath));
+			string url = HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Authority) + HttpContext.Current.Response.ApplyAppPathModifier(HttpContext.Current.Request.Url.AbsolutePath) + HttpContext.Current.Request.Url.Query;
 
 			// Leaves the url ready for "name=value" to be appended, e.g. "/p.aspx" becomes
 			// "/p.aspx?" and "/p.aspx?a=1" becomes "/p.aspx?a=1&".

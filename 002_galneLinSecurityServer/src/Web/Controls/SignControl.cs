@@ -67,7 +67,7 @@ namespace galneLin.SecurityServer.Web.Controls
                 catch (Exception ex)
                 {
                     // Logs and rethrows, so a failing handler still surfaces to the page.
-                    _log.ErrorFormat("An error occurred in your handler for event SignControl.Signed: " + ex.Message, ex);
+                    _log.Error("An error occurred in your handler for event SignControl.Signed: " + ex.Message, ex);
                     throw;
                 }
             }

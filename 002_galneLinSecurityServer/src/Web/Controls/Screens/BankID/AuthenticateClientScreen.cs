@@ -155,8 +155,8 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
             {
                 // Any failure clears this screen's session state and the server data for the sid,
                 // so the next request starts at detection.
-                this.Reset();
                 galneLin.SecurityServer.Providers.BankID.Server.SessionData.ClearAll(this.Sid);
+                this.Reset();
                 control.RegisterException(ex);
             }
             log.Debug("CreateChildControls() end");
@@ -174,13 +174,13 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
         }
 
         /// <summary>
-        /// Keeps the leading space: "Ola Nordmann" gives " Nordmann". A name without a space is
+        /// Splits after the last space: "Ola Nordmann" gives "Nordmann". A name without a space is
         /// returned whole, so first and last name are then the same.
         /// </summary>
         private string getLastname(string commonName)
         {
             if (commonName.Contains(" "))
-                return commonName.Substring(commonName.LastIndexOf(" "));
+                return commonName.Substring(commonName.LastIndexOf(" ") + 1);
             return commonName;
         }
 
@@ -269,9 +269,8 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
                 e.AuthenticateResult.ResultCode = "-1";
             }
 
-            // Reset has already set the stored sid to null, so this call gets null rather than the
-            // sid read above.
-            galneLin.SecurityServer.Providers.BankID.Server.SessionData.ClearAll(this.Sid);
+            // Reset has already set the stored sid to null, so this call gets the sid read above.
+            galneLin.SecurityServer.Providers.BankID.Server.SessionData.ClearAll(sid);
 
             // The event is raised last, after all session state for the flow has been cleared.
             this.OnAuthenticated(e);

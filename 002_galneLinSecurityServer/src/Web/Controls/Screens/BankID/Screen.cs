@@ -140,8 +140,8 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
 		{
 			_log.Debug("GetBankIdServerUrl() start");
 
-			// cache the url
-			string url = HttpContext.Current.Application["bidhandlerpath"] as string;
+			// cache the url in the session, as it holds the request's scheme, host and session modifier
+			string url = HttpContext.Current.Session["bidhandlerpath"] as string;
 			if (!string.IsNullOrEmpty(url))
 			{
 				_log.DebugFormat("\tReturning handlerUrl from cache: {0}", url);
@@ -202,11 +202,11 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
 			if (relativePath == "/")
 				relativePath = string.Empty;
 
-			// Built from scheme and host only, so a non-default port in the request is not carried
+			// Built from scheme, host and port, so a non-default port in the request is carried
 			// into the url.
-			Uri u = new Uri(HttpContext.Current.Request.Url.Scheme + "://" + HttpContext.Current.Request.Url.Host + relativePath + "/" + handlerPath);
+			Uri u = new Uri(HttpContext.Current.Request.Url.Scheme + "://" + HttpContext.Current.Request.Url.Authority + relativePath + "/" + handlerPath);
 			url = u.ToString().Replace(u.AbsolutePath, HttpContext.Current.Response.ApplyAppPathModifier(u.AbsolutePath));
-			HttpContext.Current.Application.Set("bidhandlerpath", url);
+			HttpContext.Current.Session["bidhandlerpath"] = url;
 
 			_log.DebugFormat("\tReturning handlerUrl: {0}", url);
 			_log.Debug("GetBankIdServerUrl() end");

@@ -172,8 +172,8 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
             }
             catch(Exception ex)
             {
-                this.Reset();
                 galneLin.SecurityServer.Providers.BankID.Server.SessionData.ClearAll(this.Sid);
+                this.Reset();
                 control.RegisterException(ex);
             }
             log.Debug("CreateChildControls() end");
@@ -238,8 +238,8 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
                 signResult.SignResult.ResultCode = "-1";
             }
 
-            // Reset has already set the stored sid to null, so this call gets null.
-            Providers.BankID.Server.SessionData.ClearAll(this.Sid);
+            // Reset has already set the stored sid to null, so this call gets the sid read above.
+            Providers.BankID.Server.SessionData.ClearAll(sid);
 
             this.OnSigned(signResult);
          }
@@ -297,9 +297,10 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
 
                 if (!String.IsNullOrEmpty(this.SignControl.UnsignedData.XslFilePath))
                 {
-                    // The whole XSL file is read into a string; the reader is never closed.
+                    // The whole XSL file is read into a string.
                     StreamReader sr = File.OpenText(this.SignControl.UnsignedData.XslFilePath);
                     unsignedDataSource.UnsignedData.Xsl = sr.ReadToEnd();
+                    sr.Close();
                 }
 
                 // "text/BIDXML" data cannot be shown without a stylesheet, so the XSL is required
