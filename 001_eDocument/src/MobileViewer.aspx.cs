@@ -77,6 +77,7 @@ public partial class MobileViewer : System.Web.UI.Page
 
 
             // Feedback må gjøres med en spesiell confirmSubmit.aspx-kvittering siden CoreInstansen ikke er lagret:
+            Session["customReceipt"] = e.ReceiptText;
             Response.Redirect($"ConfirmSubmit.aspx?Template={HttpUtility.UrlEncode(e.TemplateName)}&ReferenceNumber={HttpUtility.UrlEncode(e.ReferenceNumber)}&instanceId={e.eDocumentInstanceID}", false);
         }
     }

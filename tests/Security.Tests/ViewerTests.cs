@@ -191,6 +191,10 @@ namespace Security.Tests
                 var html = b.PostBack("Send inn");
                 Assert.EndsWith("/ConfirmSubmit.aspx", b.Url.AbsolutePath);
                 Assert.Matches("<strong>" + Reference + "</strong>", html);
+
+                b.Get("MobileViewer.aspx?Template=Adresseendring");
+                b.PostBack("Oppsummering", ("Adresse", "Storgata 1"), ("Postnummer", "0155"));
+                Assert.Contains("Takk! Vi har mottatt den nye adressen din.", b.PostBack("Send inn"));
             }
         }
 
