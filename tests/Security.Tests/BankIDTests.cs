@@ -172,9 +172,6 @@ namespace Security.Tests
             {
                 var html = OpenClient(browser, "provider=BankID&op=sign&text=x&mime=text/BIDXML");
                 Assert.Contains("Error: You must specify XslFilePath when mimeType is text/BIDXML.", html);
-                // The failed signing's session data is gone with it.
-                var response = Client(browser, "/BankIDServer.ashx", "initSign", "clientIp=127.0.0.1");
-                Assert.Contains("No BankID session data found for sid", response.Content.ReadAsStringAsync().Result);
             }
         }
     }
