@@ -269,7 +269,7 @@ namespace galneLin.SecurityServer.Providers.BankID
             // The XML is parsed back into a native SDO so data can be added. The result is turned
             // into XML again below.
             int rc = BankIDCServerNativeMethods.BID_XMLToSDO(SessionContext, sdoValue, ref sdoPtr);
-            if (rc != 0) if (rc != 0) BankIDCServerNativeMethods.BID_SDOFree(sdoPtr);
+            if (rc != 0) BankIDCServerNativeMethods.BID_SDOFree(sdoPtr);
             AssertSuccessfulResult("BID_XMLToSDO", rc, log4net.Core.Level.Error, true);
 
             rc = BankIDCServerNativeMethods.BID_SDOAddData(SessionContext, sdoPtr, data);
@@ -384,9 +384,9 @@ namespace galneLin.SecurityServer.Providers.BankID
             // The specific codes are checked before the generic assert so the thrown message names
             // the likely cause: a bad keystore path (2007), a wrong password (2046) or localhost
             // (28003).
-            AssertResult("BID_OpenSession: " + rc + " - Unable to open the key store file. Double check the full path to the keystore file", rc, 2007, log4net.Core.Level.Fatal);
-            AssertResult("BID_OpenSession: " + rc + " - The supplied password for the BID file is incorrect", rc, 2046, log4net.Core.Level.Fatal);
-            AssertResult("BID_OpenSession: " + rc + " - Localhost is not supported.", rc, 28003, log4net.Core.Level.Fatal);
+            AssertResult("BID_OpenSession: " + rc + " - Unable to open the key store file. Double check the full path to the keystore file", rc, Constants.BIDERROR_UNABLETOOPENKEYSTOREFILE, log4net.Core.Level.Fatal);
+            AssertResult("BID_OpenSession: " + rc + " - The supplied password for the BID file is incorrect", rc, Constants.BIDERROR_WRONGBIDPASSWORD, log4net.Core.Level.Fatal);
+            AssertResult("BID_OpenSession: " + rc + " - Localhost is not supported.", rc, Constants.BIDERROR_LOCALHOST_NOT_SUPPORTED, log4net.Core.Level.Fatal);
             AssertSuccessfulResult("BID_OpenSession: " + rc, rc, log4net.Core.Level.Fatal);
             
 
@@ -514,7 +514,7 @@ namespace galneLin.SecurityServer.Providers.BankID
             int rc = BankIDCServerNativeMethods.BID_GetInfoItem(SessionContext, key, ref pString);
             // 2022 is treated as "item not set". It returns null before any assert, so callers
             // must handle null.
-            if (rc == 2022)
+            if (rc == Constants.ITEM_NOT_FOUND)
             {
                 //This item might just not have been set. Only log if this is not the case.
                 _log.DebugFormat("\tGetInfoItem {0}={1}", key, "[NOT FOUND]");

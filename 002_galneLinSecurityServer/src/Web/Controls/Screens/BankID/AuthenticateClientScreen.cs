@@ -261,7 +261,7 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
             else
             {
                 // check userAbort
-                if (result.Result == "9001")
+                if (result.Result == Providers.BankID.Common.ErrorCodes.USER_ABORTED)
                 {
                     e.AuthenticateResult.IsUserAborted = true;
                 }

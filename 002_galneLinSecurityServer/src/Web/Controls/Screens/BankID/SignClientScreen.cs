@@ -229,7 +229,7 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.BankID
             else
             {
                 // check userAbort
-                if (result.Result == "9001")
+                if (result.Result == Providers.BankID.Common.ErrorCodes.USER_ABORTED)
                 {
                     signResult.SignResult.IsUserAborted = true;
                 }

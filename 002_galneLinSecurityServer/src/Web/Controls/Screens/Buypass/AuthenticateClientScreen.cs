@@ -145,7 +145,6 @@ namespace galneLin.SecurityServer.Web.Controls.Screens.Buypass
 
                 //common residents
                 e.AuthenticateResult = new galneLin.SecurityServer.Web.Services.Model.AuthenticateResult();
-                e.AuthenticateResult = new galneLin.SecurityServer.Web.Services.Model.AuthenticateResult();
                 e.AuthenticateResult.DetailedResultCode = result.ResultCode.ToString();
                 e.AuthenticateResult.Message = String.Empty;
                 e.AuthenticateResult.RequestID = System.Guid.NewGuid();
