@@ -13,7 +13,7 @@
     <asp:LoginStatus ID="LoginStatus1" runat="server" LoginText="Logg inn" LogoutText="Logg ut" OnLoggedOut="LoginStatus1_LoggedOut" />
   </p>
   <ul>
-    <li><asp:HyperLink ID="lnkTemplates" runat="server" NavigateUrl="~/Temnplates.aspx" Text="<%$ Resources:Resource, link_templates %>" /></li>
+    <li><asp:HyperLink ID="lnkTemplates" runat="server" NavigateUrl="~/Templates.aspx" Text="<%$ Resources:Resource, link_templates %>" /></li>
     <li><asp:HyperLink ID="lnkCategories" runat="server" NavigateUrl="~/eDocument/ReferenceImplementation/AvailableTemplates.aspx" Text="<%$ Resources:Resource, link_categories %>" /></li>
     <li><a href="Instances.aspx"><%= GetGlobalResourceObject("Resource", "link_instances") %></a></li>
     <li><a href="eDocument/ReferenceImplementation/Workflow/startWorkflow.aspx">Arbeidsflyt</a></li>

@@ -56,7 +56,7 @@ namespace Security.Tests
                 Assert.Contains("<option selected=\"selected\" value=\"eDocumentPrivat\">", html);
                 Assert.Contains("value=\"eDocumentBedrift\"", html);
                 b.PostBack(null, ("__EVENTTARGET", "ddlSelectConfiguration"), ("ddlSelectConfiguration", "eDocumentBedrift"));
-                html = b.Get("Temnplates.aspx");
+                html = b.Get("Templates.aspx");
                 Assert.Contains("Firmaopplysninger", html);
                 Assert.DoesNotContain("Helseopplysninger", html);
                 Assert.Equal(2, Count(html));
@@ -68,7 +68,7 @@ namespace Security.Tests
         {
             using (var b = new Browser(site))
             {
-                var html = b.Get("Temnplates.aspx");
+                var html = b.Get("Templates.aspx");
                 Assert.Contains("Viewer.aspx?Template=Kontaktskjema", html);
                 Assert.Contains("Viewer.aspx?Template=Adresseendring", html);
                 Assert.Contains("Viewer.aspx?Template=Helseopplysninger", html);
@@ -103,7 +103,7 @@ namespace Security.Tests
             using (var b = new Browser(site))
             {
                 var id = Guid.NewGuid();
-                var html = b.Get("Temnplates.aspx?CategoryID=" + id);
+                var html = b.Get("Templates.aspx?CategoryID=" + id);
                 Assert.StartsWith("MSG=Category " + id + " not found., ERR=UnknownCategory", html);
             }
         }
@@ -113,7 +113,7 @@ namespace Security.Tests
         {
             using (var b = new Browser(site))
             {
-                var response = b.Raw(new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, site.BaseUrl + "Temnplates.aspx?CategoryID=nonsense"));
+                var response = b.Raw(new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, site.BaseUrl + "Templates.aspx?CategoryID=nonsense"));
                 Assert.Equal(500, (int)response.StatusCode);
                 var deadline = DateTime.Now.AddSeconds(10);
                 while (!site.Output.Contains("Global - Unhandled exception: ") && DateTime.Now < deadline) System.Threading.Thread.Sleep(100);

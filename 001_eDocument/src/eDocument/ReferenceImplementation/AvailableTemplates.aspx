@@ -9,8 +9,8 @@
   <asp:GridView ID="gridCategories" runat="server" AutoGenerateColumns="false">
     <Columns>
       <asp:BoundField DataField="Name" HeaderText="<%$ Resources:Resource, column_name %>" />
-      <asp:HyperLinkField Text="<%$ Resources:Resource, text_inCategory %>" DataNavigateUrlFields="Id" DataNavigateUrlFormatString="~/Temnplates.aspx?CategoryID={0}" />
-      <asp:HyperLinkField Text="<%$ Resources:Resource, text_notInCategory %>" DataNavigateUrlFields="Id" DataNavigateUrlFormatString="~/Temnplates.aspx?CategoryID={0}&amp;Exclude=1" />
+      <asp:HyperLinkField Text="<%$ Resources:Resource, text_inCategory %>" DataNavigateUrlFields="Id" DataNavigateUrlFormatString="~/Templates.aspx?CategoryID={0}" />
+      <asp:HyperLinkField Text="<%$ Resources:Resource, text_notInCategory %>" DataNavigateUrlFields="Id" DataNavigateUrlFormatString="~/Templates.aspx?CategoryID={0}&amp;Exclude=1" />
     </Columns>
   </asp:GridView>
 </form>
