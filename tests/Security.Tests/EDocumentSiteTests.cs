@@ -11,7 +11,7 @@ namespace Security.Tests
 
     public sealed class EDocumentSite : Site
     {
-        public EDocumentSite() : base("001_eDocument/src") { }
+        public EDocumentSite() : base("eDocument/src") { }
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ namespace Security.Tests
 
     public sealed class ExampleSite : Site
     {
-        public ExampleSite() : base("002_galneLinSecurityServer/example") { }
+        public ExampleSite() : base("galneLin.SecurityServer/example") { }
     }
 
     /// <summary>
